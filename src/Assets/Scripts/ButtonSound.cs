@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class ButtonSound : MonoBehaviour {
+
+	void OnPress(bool pressed) {
+		if(pressed)
+			return;
+		DarkTonic.MasterAudio.MasterAudio.PlaySoundAndForget("Click");
+	}
+}
