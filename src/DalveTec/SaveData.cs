@@ -462,7 +462,7 @@ public class SaveData
         
         try
         {
-            PlayerPrefs.SetString("data", jsonData.ToString());
+            PlayerPrefs.SetString("data", StringCipher.Encrypt(jsonData.ToString()));
 
             GameServer.uploadSave(jsonData.ToString(), instance.OnCloudSaveComplete);
         }

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Helpers;
 using ZallaDexLogin;
 
 public class SheepSpawner : MBehaviour
@@ -453,7 +452,7 @@ public class SheepSpawner : MBehaviour
 
         if (SaveData.instance.tutorialStage > 11)
         {
-            if (SaveData.instance.currentMission == ShepherdMissionType.None)
+            if (SaveData.instance.currentMission == ShepherdMissionEnum.NA)
             {
                 SaveData.instance.currentMission = ShepherdMission.Generate();
                 SaveData.instance.missionProgress = 0;

@@ -1,0 +1,3 @@
+public interface IRadioSwitch {
+	void SetPanel(int idx);
+}

@@ -1,0 +1,44 @@
+// Stand-in for Unity's UnityEngine (the engine is not rebuilt here): WWW as a real HTTP POST through HttpClient (default proxy), WWWForm.
+using System;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+    public class WWWForm
+    {
+        internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
+        public void AddField(string fieldName, string value) => fields.Add(new KeyValuePair<string, string>(fieldName, value));
+    }
+
+    public class WWW
+    {
+        static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(15) };
+        readonly Task request;
+        public string text { get; private set; } = "";
+        public string error { get; private set; }
+        public bool isDone => request.IsCompleted;
+
+        public WWW(string url, WWWForm form)
+        {
+            request = Post(url, form);
+        }
+
+        async Task Post(string url, WWWForm form)
+        {
+            try
+            {
+                using HttpResponseMessage response = await client.PostAsync(url, new FormUrlEncodedContent(form.fields)).ConfigureAwait(false);
+                text = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+                if (!response.IsSuccessStatusCode) error = (int)response.StatusCode + " " + response.ReasonPhrase;
+            }
+            catch (Exception e)
+            {
+                error = e.Message;
+            }
+        }
+
+        internal void WaitDone() => request.Wait();
+    }
+}
