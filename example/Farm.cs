@@ -34,6 +34,7 @@ static class Farm
         bg.MaxSpeed = 30;
         bg.layerMask = (1 << Make.SheepLayer) | (1 << Make.FeedLayer) | (1 << Make.ItemLayer);
         bg.MovableArea = new Collider[] { ranch, barn };
+        bg.UpIsRight = false; // the inspector's value: a vertical swipe switches zones (ZoneSwitcher listens to GestureVertical)
 
         // The UI: camera, HUD, feed bar, panels.
         GameObject ui = Scenes.UiRoot();

@@ -23,6 +23,7 @@ public static class Host
         GameServer.StateFile = stateFile;
         TextEffect.Release();
         Sheep.ResetStatic();
+        FarmController.logs.Clear();
         ShephardLogin.newAccount = false;
         SnowPlacer.CharSuffix = string.Empty;
         Scenes.Register();

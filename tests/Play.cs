@@ -38,4 +38,17 @@ static class Play
 		NewPhone();
 		Do("press RecoverOpenButton", "type RecoverId 100000001", "type RecoverPass baa123", "press RecoverButton", "wait 3");
 	}
+
+	// Taps a sheep until its own observe panel opens (a sheep may be busy, or behind another one for a moment).
+	public static void Observe(string sheep)
+	{
+		for (int i = 0; i < 8; i++)
+		{
+			Do("press " + sheep, "wait 1.1");
+			bool open = ObservePanel.instance.gameObject.activeSelf;
+			if (open && ObservePanel.subject != null && ObservePanel.subject.name.StartsWith(sheep)) return;
+			Do(open ? "press CloseObserve" : "wait 1.5");
+		}
+		Assert.Fail(sheep + " never opened its observe panel\n" + Host.Show());
+	}
 }

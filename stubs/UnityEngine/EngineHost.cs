@@ -41,7 +41,7 @@ namespace UnityEngine
             live.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear(); frameEnd.Clear();
             scenes.Clear(); prefabs.Clear(); prefabAssets.Clear();
             assetMode = inFrame = false;
-            Time.time = 0; Time.frameCount = 0; Time.timeScale = 1; Time.deltaTime = DeltaTime;
+            Time.timeScale = 1; Time.deltaTime = DeltaTime; // game time runs on, like the statics that remember it
             Application.loadedLevel = 0;
             PlayerPrefs.Load();
         }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine (the engine is not rebuilt here): WWW as a real HTTP POST through HttpClient (default proxy), WWWForm.
+// Stand-in for Unity's UnityEngine (the engine is not rebuilt here): WWW as a real HTTP POST through HttpClient (proxy from HTTP_PROXY), WWWForm.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -14,7 +14,20 @@ namespace UnityEngine
 
     public class WWW
     {
-        static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(15) };
+        static HttpClient client;
+        static string clientProxy;
+
+        // HTTP_PROXY is read at each request (HttpClient's default proxy is read once a process).
+        static HttpClient Client()
+        {
+            string proxy = Environment.GetEnvironmentVariable("HTTP_PROXY") ?? Environment.GetEnvironmentVariable("http_proxy");
+            if (client == null || proxy != clientProxy)
+            {
+                client = new HttpClient(proxy == null ? new HttpClientHandler() : new HttpClientHandler { Proxy = new System.Net.WebProxy(proxy), UseProxy = true }) { Timeout = TimeSpan.FromSeconds(15) };
+                clientProxy = proxy;
+            }
+            return client;
+        }
         readonly Task request;
         public string text { get; private set; } = "";
         public string error { get; private set; }
@@ -29,7 +42,7 @@ namespace UnityEngine
         {
             try
             {
-                using HttpResponseMessage response = await client.PostAsync(url, new FormUrlEncodedContent(form.fields)).ConfigureAwait(false);
+                using HttpResponseMessage response = await Client().PostAsync(url, new FormUrlEncodedContent(form.fields)).ConfigureAwait(false);
                 text = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                 if (!response.IsSuccessStatusCode) error = (int)response.StatusCode + " " + response.ReasonPhrase;
             }
