@@ -219,10 +219,10 @@ static class Farm
 
     static GameObject ShopPanel(GameObject ui, GameObject observe)
     {
-        GameObject shop = Window(ui, "ShopPanel", "Buy a sheep");
-        BuySheep(shop, "BuySheep400", 400, BuySheepButton.BuySheepEnum.coin400, observe, "400 coins");
-        BuySheep(shop, "BuySheep1200", 640, BuySheepButton.BuySheepEnum.coin5k, observe, "1200 coins");
-        BuySheepButton gem = BuySheep(shop, "BuySheepGem", 880, BuySheepButton.BuySheepEnum.gem, observe, "100 gems");
+        GameObject shop = Window(ui, "ShopPanel", "shopTitle");
+        BuySheep(shop, "BuySheep400", 400, BuySheepButton.BuySheepEnum.coin400, observe, "price400");
+        BuySheep(shop, "BuySheep1200", 640, BuySheepButton.BuySheepEnum.coin5k, observe, "price1200");
+        BuySheepButton gem = BuySheep(shop, "BuySheepGem", 880, BuySheepButton.BuySheepEnum.gem, observe, "price100gem");
         gem.extra = new[] { Make.Sprite(shop, "GemBonusLv2", 880, 520, 60, 30, false).gameObject, Make.Sprite(shop, "GemBonusLv3", 880, 520, 60, 30, false).gameObject };
         return shop;
     }
@@ -242,7 +242,7 @@ static class Farm
 
     static GameObject StorePanel(GameObject ui)
     {
-        GameObject store = Window(ui, "StorePanel", "Store");
+        GameObject store = Window(ui, "StorePanel", "storeTitle");
         GameObject pages = Make.Go(store, "Pages", 640, 360);
         GameObject items = Make.Go(pages, "ItemPage", 640, 360);
         GameObject coins = Make.Go(pages, "CoinPage", 640, 360, false);
@@ -306,7 +306,7 @@ static class Farm
 
     static GameObject ObservePanel(GameObject ui)
     {
-        GameObject panel = Window(ui, "ObservePanel", "Sheep");
+        GameObject panel = Window(ui, "ObservePanel", "sheepTitle");
         global::ObservePanel op = panel.AddComponent<global::ObservePanel>();
         op.nameLabel = Make.Label(panel, "SheepName", 800, 560);
         op.breedLabel = Make.Label(panel, "SheepBreed", 800, 520);
@@ -335,7 +335,7 @@ static class Farm
 
     static GameObject SoldPanel(GameObject ui)
     {
-        GameObject panel = Window(ui, "SoldPanel", "Sold");
+        GameObject panel = Window(ui, "SoldPanel", "soldTitle");
         SoldPanel sp = panel.AddComponent<SoldPanel>();
         sp.sheepName = Make.Label(panel, "SoldName", 800, 520);
         sp.sheepBreed = Make.Label(panel, "SoldBreed", 800, 470);
@@ -347,7 +347,7 @@ static class Farm
 
     static GameObject BuildPanel(GameObject ui)
     {
-        GameObject panel = Window(ui, "BuildPanel", "Buildings");
+        GameObject panel = Window(ui, "BuildPanel", "buildTitle");
         Make.Sprite(panel, "BuyBuildingSprite", 640, 300, 200, 80);
         BuildController bc = Make.Go(ui, "BuildController").AddComponent<BuildController>();
         bc.panel = panel;
@@ -357,7 +357,7 @@ static class Farm
 
     static GameObject MailPanels(GameObject ui)
     {
-        GameObject list = Window(ui, "MailPanel", "Mail");
+        GameObject list = Window(ui, "MailPanel", "mailTitle");
         MailPanel reader = Window(ui, "MailReadPanel", "").AddComponent<MailPanel>();
         reader.subjectLabel = Make.Label(reader.gameObject, "MailSubject", 640, 560);
         reader.messageLabel = Make.Label(reader.gameObject, "MailMessage", 640, 420);
@@ -366,7 +366,7 @@ static class Farm
         GameObject template = Make.Button(scroll.gameObject, "MailItem", 640, 560, 800, 60);
         MailButton mb = template.AddComponent<MailButton>();
         mb.subjectLabel = Make.Label(template, "MailItemSubject", 640, 560);
-        mb.readLabel = Make.Label(template, "MailItemNew", 980, 560, "new");
+        mb.readLabel = Make.Label(template, "MailItemNew", 980, 560, "mailNew");
         mb.parentPanel = list;
         mb.mailPanel = reader;
         MailController mc = list.AddComponent<MailController>();
@@ -378,14 +378,14 @@ static class Farm
 
     static GameObject LogPanel(GameObject ui)
     {
-        GameObject panel = Window(ui, "LogPanel", "Farm log");
+        GameObject panel = Window(ui, "LogPanel", "logTitle");
         panel.AddComponent<LogTab>().textlist = Make.TextList(panel, "LogList", 640, 400);
         return panel;
     }
 
     static GameObject GalleryPanel(GameObject ui)
     {
-        GameObject panel = Window(ui, "GalleryPanel", "Gallery");
+        GameObject panel = Window(ui, "GalleryPanel", "galleryTitle");
         UIPanel grid = Make.Panel(panel, "GalleryGrid").GetComponent<UIPanel>();
         grid.baseClipRegion = new Vector4(0, 0, 600, 400);
         global::GalleryPanel gp = grid.gameObject.AddComponent<global::GalleryPanel>();
@@ -418,7 +418,7 @@ static class Farm
 
     static GameObject RankPanel(GameObject ui)
     {
-        GameObject panel = Window(ui, "RankPanel", "Leaderboards");
+        GameObject panel = Window(ui, "RankPanel", "rankTitle");
         LeaderBoardController lc = panel.AddComponent<LeaderBoardController>();
         lc.boardName = Make.Label(panel, "BoardName", 640, 580);
         lc.myRank = Make.Label(panel, "MyRank", 400, 540);
@@ -463,7 +463,7 @@ static class Farm
 
     static GameObject ServicePanel(GameObject ui)
     {
-        GameObject panel = Window(ui, "ServicePanel", "Customer service");
+        GameObject panel = Window(ui, "ServicePanel", "serviceTitle");
         BugReportController bc = panel.AddComponent<BugReportController>();
         bc.textList = Make.TextList(panel, "ServiceList", 640, 420);
         UIInput input = Make.Input(panel, "ServiceInput", 640, 160, 800);
@@ -477,13 +477,13 @@ static class Farm
 
     static GameObject SettingsPanel(GameObject ui)
     {
-        GameObject panel = Window(ui, "SettingsPanel", "Settings");
+        GameObject panel = Window(ui, "SettingsPanel", "settingsTitle");
         GameObject page = Make.Go(panel, "SettingsPage", 640, 360);
         GameObject credits = Make.Go(panel, "CreditsPage", 640, 360, false);
         SysSettingPanel sp = page.AddComponent<SysSettingPanel>();
-        Make.Label(page, "SoundText", 400, 540, "Sound");
+        Make.Label(page, "SoundText", 400, 540, "sound");
         sp.soundBar = Make.Button<UISlider>(page, "SoundSlider", 700, 540, 400, 40);
-        Make.Label(page, "MusicText", 400, 470, "Music");
+        Make.Label(page, "MusicText", 400, 470, "music");
         sp.musicBar = Make.Button<UISlider>(page, "MusicSlider", 700, 470, 400, 40);
         string[] langs = { "zh-tw", "jp", "en" };
         string[] langNames = { "LangZh", "LangJp", "LangEn" };

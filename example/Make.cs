@@ -78,10 +78,11 @@ static class Make
         return s;
     }
 
-    public static UILabel Label(GameObject parent, string name, float x, float y, string text = "", bool active = true)
+    // A fixed text is given by its key in the language files, so that a language switch changes it.
+    public static UILabel Label(GameObject parent, string name, float x, float y, string key = "", bool active = true)
     {
         var l = Go(parent, name, x, y, active).AddComponent<UILabel>();
-        l.text = text;
+        if (key.Length > 0) l.gameObject.AddComponent<LocalizedLabel>().key = key;
         return l;
     }
 

@@ -53,7 +53,7 @@ static class Scenes
 
         GameObject recover = Make.Panel(login, "RecoverPanel", false);
         RecoverPanel rp = recover.AddComponent<RecoverPanel>();
-        Make.Label(recover, "RecoverTitle", 640, 560, "Recover an account: ID and password");
+        Make.Label(recover, "RecoverTitle", 640, 560, "recoverTitle");
         rp.id = Make.Input(recover, "RecoverId", 640, 480);
         rp.pass = Make.Input(recover, "RecoverPass", 640, 400);
         LoginButton(recover, "RecoverButton", 640, 320, ShephardLogin.LoginType.Recover, login);
@@ -61,15 +61,15 @@ static class Scenes
         Make.Generic(si.newAccount, "RecoverOpenButton", 640, 140, () => recover.SetActive(true));
 
         si.passPanel = Make.Panel(ui, "PassPanel", false);
-        Make.Label(si.passPanel, "PassText", 640, 400, "Your farm is made. Keep your ID to recover it.");
+        Make.Label(si.passPanel, "PassText", 640, 400, "passText");
         Make.Close(si.passPanel, "PassOk", 640, 300);
 
         si.oldVerAlert = Make.Panel(ui, "OldVerAlert", false);
-        Make.Label(si.oldVerAlert, "OldVerText", 640, 400, "A new version is out.");
+        Make.Label(si.oldVerAlert, "OldVerText", 640, 400, "oldVerText");
         Make.Generic(si.oldVerAlert, "DownloadButton", 640, 300, si.DownloadNewVersion);
 
         si.offlineAlert = Make.Panel(ui, "OfflineAlert", false);
-        Make.Label(si.offlineAlert, "OfflineText", 640, 400, "No connection to the server.");
+        Make.Label(si.offlineAlert, "OfflineText", 640, 400, "offlineText");
         Make.Generic(si.offlineAlert, "RetryButton", 640, 300, si.Restart);
 
         Make.Activate();
@@ -87,7 +87,7 @@ static class Scenes
     public static GameObject LoadingPanel(GameObject ui)
     {
         GameObject panel = Make.Panel(ui, "LoadingPanel", false);
-        Make.Label(panel, "LoadingText", 640, 360, "Loading...");
+        Make.Label(panel, "LoadingText", 640, 360, "loading");
         AnimatedSprite spin = Make.Sprite(panel, "LoadingSpinner", 640, 300, 64, 64).gameObject.AddComponent<AnimatedSprite>();
         spin.mySprite = spin.GetComponent<UISprite>();
         spin.start = 1;
