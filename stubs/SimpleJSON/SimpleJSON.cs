@@ -61,16 +61,6 @@ namespace SimpleJSON
             }
         }
 
-        public bool AsBool
-        {
-            get
-            {
-                bool b;
-                return bool.TryParse(Value, out b) ? b : AsInt != 0;
-            }
-            set { SetRaw(value ? "true" : "false", JSONKind.Bool); }
-        }
-
         internal virtual bool IsNull { get { return false; } }
 
         public override string ToString()

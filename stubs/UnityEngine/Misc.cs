@@ -7,7 +7,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.Error.WriteLine(message);
-        public static void LogWarning(object message) => Console.Error.WriteLine("Warning: " + message);
         public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
     }
 
@@ -36,6 +35,5 @@ namespace UnityEngine
         List<string> trueBools = new List<string>();
         public float speed = 1;
         public void SetBool(string name, bool value) { trueBools.Remove(name); if (value) trueBools.Add(name); }
-        public bool GetBool(string name) => trueBools.Contains(name);
     }
 }
