@@ -109,6 +109,7 @@ static class Farm
         {
             BuyFeedButton f = Make.Button<BuyFeedButton>(feedBar, "FeedF" + (i + 1), 240 + i * 100, 150, 90, 90);
             f.feedID = "F" + (i + 1);
+            Make.Label(feedBar, "FeedName" + (i + 1), 240 + i * 100, 115, f.feedID);
             spawner.feeds[i] = f;
         }
 
@@ -257,6 +258,7 @@ static class Farm
         {
             tabs[i].type = ButtonRadioSwitchPanel.RadioSwitchType.SetActive;
             tabs[i].mySprite = tabs[i].GetComponent<UISprite>();
+            tabs[i].mySprite.spriteName = i == 0 ? "tab_on" : "tab_off";
             tabs[i].activeSprite = "tab_on";
             tabs[i].inactiveSprite = "tab_off";
             tabs[i].myTab = tabPages[i];
@@ -317,6 +319,9 @@ static class Farm
         op.healthLabel = Make.Label(panel, "SheepHealth", 800, 320);
         op.happinessLabel = Make.Label(panel, "SheepHappiness", 800, 280);
         op.foodLabel = Make.Label(panel, "SheepFood", 800, 240);
+        string[] captions = { "sheepStatus", "sheepAge", "sheepHunger", "sheepHealth", "sheepHappiness", "sheepFood" };
+        for (int i = 0; i < captions.Length; i++)
+            Make.Label(panel, captions[i] + "Text", 640, 440 - i * 40, captions[i]);
         op.sheepSprite = SheepPicture(panel, "ObservedSheep", 400, 400);
         TutorialButton next = Find(panel, "CloseObserve").AddComponent<TutorialButton>();
         next.tutorialStage = 1;
@@ -402,6 +407,7 @@ static class Farm
             stars[i] = Make.Button<ButtonRadioSwitchPanel>(panel, "Star" + (i + 1), 300 + i * 170, 590, 120, 50);
             stars[i].type = ButtonRadioSwitchPanel.RadioSwitchType.Controller;
             stars[i].mySprite = stars[i].GetComponent<UISprite>();
+            stars[i].mySprite.spriteName = i == 0 ? "star_on" : "star_off"; // the first star's page shows first
             stars[i].activeSprite = "star_on";
             stars[i].inactiveSprite = "star_off";
             stars[i].myTab = grid.gameObject;
@@ -478,8 +484,10 @@ static class Farm
     static GameObject SettingsPanel(GameObject ui)
     {
         GameObject panel = Window(ui, "SettingsPanel", "settingsTitle");
-        GameObject page = Make.Go(panel, "SettingsPage", 640, 360);
-        GameObject credits = Make.Go(panel, "CreditsPage", 640, 360, false);
+        GameObject pages = Make.Go(panel, "SettingsPages", 640, 360);
+        GameObject page = Make.Go(pages, "SettingsPage", 640, 360);
+        GameObject credits = Make.Go(pages, "CreditsPage", 640, 360, false);
+        pages.AddComponent<DefaultPanelSelect>().defaultPanel = page.transform; // the panel opens on its settings page
         SysSettingPanel sp = page.AddComponent<SysSettingPanel>();
         Make.Label(page, "SoundText", 400, 540, "sound");
         sp.soundBar = Make.Button<UISlider>(page, "SoundSlider", 700, 540, 400, 40);

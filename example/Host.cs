@@ -97,6 +97,7 @@ public static class Host
             Touch(p.x, p.y, 0, 0, 0);
             return string.Empty;
         }
+        UITooltip.Hide(); // a new touch hides the tooltip of the last one, as NGUI's UICamera does
         g.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
         EngineHost.Step();
         UICamera.lastTouchPosition = p;
@@ -111,6 +112,7 @@ public static class Host
         if (target == null) throw new InvalidOperationException("no fall-through object on this screen");
         Vector2 p = new Vector2(x, y);
         UICamera.lastTouchPosition = p;
+        UITooltip.Hide();
         target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
         EngineHost.Step();
         if (dx != 0 || dy != 0)
@@ -225,6 +227,23 @@ public static class Host
             if (g.GetComponent<UIPanel>() != null) sb.AppendLine("panel " + g.name);
         foreach (var kv in Pressable())
             sb.AppendLine("button " + kv.Key + " " + Point(ScreenPoint(kv.Value)) + Look(kv.Value));
+        // The farm's art that no touch reaches: tools at work, emotes, decorations, a busy sheep (its collider off).
+        foreach (GameObject g in live)
+        {
+            SpriteRenderer r = g.GetComponent<SpriteRenderer>();
+            Collider c = g.GetComponent<Collider>();
+            if (r == null || !r.enabled || r.color.a <= 0 || IsUi(g) || (c != null && c.enabled)) continue;
+            string sprite = r.sprite != null && !string.IsNullOrEmpty(r.sprite.name) ? " " + r.sprite.name : string.Empty;
+            sb.AppendLine("art " + g.name.Replace("(Clone)", "") + " " + Point(ScreenPoint(g)) + sprite);
+        }
+        // The UI's small icons that no touch reaches: stars, the price's coin or gem, markers.
+        foreach (GameObject g in live)
+        {
+            UISprite s = g.GetComponent<UISprite>();
+            Collider c = g.GetComponent<Collider>();
+            if (s == null || !s.enabled || s.alpha <= 0 || s.width > 100 || s.height > 100 || (c != null && c.enabled)) continue;
+            sb.AppendLine("icon " + g.name.Replace("(Clone)", "") + " " + Point(ScreenPoint(g)) + Look(g));
+        }
         foreach (GameObject g in live)
         {
             UILabel l = g.GetComponent<UILabel>();
@@ -249,6 +268,8 @@ public static class Host
         else if (c.r != c.g || c.g != c.b) look += " tinted";
         else if (c.r < 0.99f) look += " grey";
         if (s.alpha <= 0) look += " hidden";
+        UISlider slider = g.GetComponent<UISlider>();
+        if (slider != null) look += " value " + slider.value.ToString("0.00", CultureInfo.InvariantCulture);
         return look;
     }
 

@@ -152,7 +152,7 @@ public class FarmTests
 	{
 		Farmer();
 		Play.Do("press Dialog", "press Dialog", "press Dialog", "drag " + At("Sheep_AA001") + " 0 250", "wait 0.5");
-		Assert.Contains("\"Moved to the barn.\"", Host.Show());
+		Assert.Contains("\"Move this sheep to the barn?\"", Host.Show());
 		Play.Do("press ConfirmYes", "wait 1");
 		Assert.Equal(1, Pet(101).zone);
 		Assert.True(Pet(101).transform.position.x < -25);
