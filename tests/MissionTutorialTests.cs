@@ -18,6 +18,12 @@ public class MissionTutorialTests
 		return string.Join("|", said);
 	}
 
+	static int[] At(string name)
+	{
+		Match m = Regex.Match(Host.Show(), "button " + name + @" \((-?\d+),(-?\d+)\)");
+		return new[] { int.Parse(m.Groups[1].Value), int.Parse(m.Groups[2].Value) };
+	}
+
 	static void Mission(ShepherdMissionEnum m, int progress)
 	{
 		SaveData.instance.currentMission = m;
@@ -133,5 +139,24 @@ public class MissionTutorialTests
 		Play.Do("press CloseObserve");
 		Assert.StartsWith("Your lamb looks healthy.|", Dialogs());
 		Assert.Equal(1, GameServer.PetList[0].status);
+	}
+
+	[Fact]
+	public void FeedingAtStageFiveThenGoingToTheBarnOpensTheBuildPanelOnTheEmptyLand()
+	{
+		UnityEngine.Random.seed = 7;
+		Play.NewPhone();
+		Play.Do("press RecoverOpenButton", "type RecoverId 100000006", "type RecoverPass shaun66", "press RecoverButton", "wait 3");
+		Play.Do("press FeedBarButton", "wait 1", "press FeedF1", "press ConfirmYes", "wait 0.2");
+		int[] feed = At("Feed_F1"), sheep = At("Sheep_AA002");
+		Play.Do("drag " + feed[0] + " " + feed[1] + " " + (sheep[0] - feed[0] + 60) + " " + (sheep[1] - feed[1]), "wait 8");
+		Assert.Equal(6, GameServer.playerStats["tutorialStage"].AsInt);
+		Assert.StartsWith("Your farm is growing.|", Dialogs());
+		Assert.DoesNotContain("panel BuildPanel", Host.Show());
+		Play.Do("press ToBarnButton", "wait 3");
+		Assert.Equal(7, (int)SaveData.instance.tutorialStage);
+		Assert.NotEmpty(Dialogs());
+		Assert.Contains("panel BuildPanel", Host.Show());
+		Assert.Contains("\"2: Empty land\"", Host.Show());
 	}
 }
