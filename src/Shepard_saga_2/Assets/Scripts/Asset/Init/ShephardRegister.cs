@@ -35,7 +35,7 @@ public class ShephardRegister : MonoBehaviour {
 
 			parentPanel.SetActive(false);
 			Loading.Show();
-			GameServer.qlogin(nameInput.value.Replace("\n", string.Empty).Replace("\r",string.Empty), SystemSettings.SettingData.instance.language, new ZallaDexProfileCallback(playerInfoFinished));
+			GameServer.qlogin(nameInput.value.Replace("\n", string.Empty).Replace("\r",string.Empty), SystemSettings.SettingData.instance.language, new ZallaDexProfileCallback(loginFinished));
 		}
 	}
 	
@@ -44,6 +44,7 @@ public class ShephardRegister : MonoBehaviour {
 			ShephardInit.OfflineStart(error);
 			return;
 		} 
+		playerInfoFinished(error, message);
 	}
 
 	void playerInfoFinished(string error, string message) {
