@@ -493,6 +493,8 @@ static class Farm
         sp.soundBar = Make.Button<UISlider>(page, "SoundSlider", 700, 540, 400, 40);
         Make.Label(page, "MusicText", 400, 470, "music");
         sp.musicBar = Make.Button<UISlider>(page, "MusicSlider", 700, 470, 400, 40);
+        sp.soundBar.onChange.Add(new EventDelegate(sp.applyMusic)); // the volumes are heard while sliding
+        sp.musicBar.onChange.Add(new EventDelegate(sp.applyMusic));
         string[] langs = { "zh-tw", "jp", "en" };
         string[] langNames = { "LangZh", "LangJp", "LangEn" };
         for (int i = 0; i < 3; i++)

@@ -179,6 +179,8 @@ public class MenuTests
 			Assert.Contains("button LangJp (640,390)\n", s);
 			Assert.Contains("button LangEn (830,390) grey", s);
 			Assert.Equal("en", SystemSettings.SettingData.instance.language);
+			Assert.Equal(0.6f, DarkTonic.MasterAudio.MasterAudio.PlaylistMasterVolume); // heard while sliding, kept on Apply
+			Assert.Equal(1f, SystemSettings.SettingData.instance.musicVolume);
 			Play.Do("press ApplySettings");
 			Assert.Equal(0.3f, DarkTonic.MasterAudio.MasterAudio.MasterVolumeLevel);
 			Assert.Equal(0.6f, DarkTonic.MasterAudio.MasterAudio.PlaylistMasterVolume);

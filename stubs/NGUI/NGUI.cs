@@ -43,7 +43,14 @@ public class UIPanel : MonoBehaviour
 
 public class UISlider : MonoBehaviour
 {
-    public float value = 1f;
+    public List<EventDelegate> onChange = new List<EventDelegate>();
+    float current = 1f;
+
+    public float value
+    {
+        get { return current; }
+        set { if (value == current) return; current = value; EventDelegate.Execute(onChange); }
+    }
 }
 
 public class UIInput : MonoBehaviour
