@@ -23,16 +23,8 @@ namespace GameSecurity
 		public static implicit operator int(safeInt s) { return s.value; }
 		public static implicit operator safeInt(int v) { return new safeInt(v); }
 		public static safeInt operator ++(safeInt s) { return new safeInt(s.value + 1); }
-		public static safeInt operator --(safeInt s) { return new safeInt(s.value - 1); }
 
 		public override string ToString() { return value.ToString(); }
-		public override bool Equals(object obj)
-		{
-			if (obj is safeInt) return ((safeInt)obj).value == value;
-			if (obj is int) return (int)obj == value;
-			return false;
-		}
-		public override int GetHashCode() { return value.GetHashCode(); }
 	}
 
 	public static class EncryptionHash
