@@ -111,6 +111,24 @@ public class BootTests
 	}
 
 	[Fact]
+	public void SignInWithoutNetworkRetriesOnceThenTellsOfflineAndRetryReboots()
+	{
+		Play.NewPhone();
+		Play.Do("press NewAccountButton", "wait 2", "press PassOk", "wait 3");
+		Play.Restart();
+		Application.internetReachability = NetworkReachability.NotReachable;
+		try
+		{
+			Assert.Contains("\"Loading...\"", Play.Do("wait 1", "press LoginButton", "wait 2", "show"));
+			Assert.DoesNotContain("panel OfflineAlert", Host.Show());
+			Assert.Contains("panel OfflineAlert", Play.Do("wait 3", "show"));
+		}
+		finally { Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; }
+		Play.Do("press RetryButton", "wait 1", "press LoginButton", "wait 3");
+		Assert.Equal(3, Application.loadedLevel);
+	}
+
+	[Fact]
 	public void RecoverIgnoresShortInputTellsWrongPasswordAndSignsIn()
 	{
 		Play.NewPhone();

@@ -151,8 +151,17 @@ namespace ZallaDexLogin
             getLanguage(cb);
         }
 
+        // The client reaches no server when the device has no network.
+        static bool Offline(ZallaDexProfileCallback cb)
+        {
+            if (Application.internetReachability != NetworkReachability.NotReachable) return false;
+            Answer(cb, "No connection", null);
+            return true;
+        }
+
         public static void qlogin(string nick, string language, ZallaDexProfileCallback cb)
         {
+            if (Offline(cb)) return;
             if (!PlayerPrefs.HasKey("log"))
             {
                 SignIn(NewAccount(nick), language, cb);
@@ -167,6 +176,7 @@ namespace ZallaDexLogin
 
         public static void rlogin(string idPlusPassword, string language, ZallaDexProfileCallback cb)
         {
+            if (Offline(cb)) return;
             Account a = Find(idPlusPassword);
             if (a == null)
                 Answer(cb, "Incorrect ID/Password", null);
@@ -176,6 +186,7 @@ namespace ZallaDexLogin
 
         static void SocialLogin(bool fb, string language, ZallaDexProfileCallback cb)
         {
+            if (Offline(cb)) return;
             Account a = PlayerPrefs.HasKey("log") ? Find(PlayerPrefs.GetString("log")) : null;
             if (a == null)
                 a = NewAccount("Shepherd");
