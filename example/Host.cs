@@ -87,7 +87,7 @@ public static class Host
 
     static string Press(string name)
     {
-        GameObject g = Find(Pressable(), name);
+        GameObject g = Find(Pressable(Live()), name);
         if (g == null) return "nothing pressable named " + name;
         Vector2 p = ScreenPoint(g);
         UICamera.lastTouchPosition = p;
@@ -170,7 +170,7 @@ public static class Host
     }
 
     // What a touch can reach: UI with an enabled collider, and farm objects on the layers that TouchBackground raycasts.
-    static List<KeyValuePair<string, GameObject>> Pressable()
+    static List<KeyValuePair<string, GameObject>> Pressable(List<GameObject> live)
     {
         int mask = 0;
         if (UICamera.fallThrough != null)
@@ -180,7 +180,7 @@ public static class Host
         }
         var list = new List<KeyValuePair<string, GameObject>>();
         var seen = new Dictionary<string, int>();
-        foreach (GameObject g in Live())
+        foreach (GameObject g in live)
         {
             Collider c = g.GetComponent<Collider>();
             if (c == null || !c.enabled) continue;
@@ -225,7 +225,7 @@ public static class Host
             sb.AppendLine("camera x " + Camera.main.transform.position.x.ToString("0.00", CultureInfo.InvariantCulture));
         foreach (GameObject g in live)
             if (g.GetComponent<UIPanel>() != null) sb.AppendLine("panel " + g.name);
-        foreach (var kv in Pressable())
+        foreach (var kv in Pressable(live))
             sb.AppendLine("button " + kv.Key + " " + Point(ScreenPoint(kv.Value)) + Look(kv.Value));
         // The farm's art that no touch reaches: tools at work, emotes, decorations, a busy sheep (its collider off).
         foreach (GameObject g in live)

@@ -49,17 +49,8 @@ public class FarmController : MonoBehaviour
 
     public void SetNameTagDisplay(bool on)
     {
+        // each NameTagLabel shows or hides its label from this setting
         SystemSettings.SettingData.instance.nametag = on ? 1 : 0;
-
-        Transform tags = nameTagTemplate.transform.parent;
-        if (tags == null)
-            return;
-        for (int i = 0; i < tags.childCount; i++)
-        {
-            GameObject tag = tags.GetChild(i).gameObject;
-            if (tag.name == nameTagTemplate.name + "(Clone)")
-                tag.SetActive(on);
-        }
     }
 
     public void UpdateLocalNotifications()

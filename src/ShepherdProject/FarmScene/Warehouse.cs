@@ -17,11 +17,11 @@ public static class Warehouse
                 return false;
 
             int stored = 0;
-            for (int i = 0; i < GameServer.ItemList.Count; i++)
+            SimpleJSON.JSONClass items = GameServer.ItemList;
+            for (int i = 0; i < items.Count; i++)
             {
-                string key = GameServer.ItemList.getKeyAt(i);
-                if (!IsShopItem(key))
-                    stored += GameServer.ItemList[key].AsInt;
+                if (!IsShopItem(items.getKeyAt(i)))
+                    stored += items[i].AsInt;
             }
             return stored >= capacity;
         }
