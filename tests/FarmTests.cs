@@ -166,6 +166,20 @@ public class FarmTests
 	}
 
 	[Fact]
+	public void PlacingASheepOutsideTheRanchBesideAnotherAsksNothingWhenTheCallerSaysSo()
+	{
+		Farmer();
+		Bounds ranch = UICamera.fallThrough.GetComponent<TouchBackground>().MovableArea[0].bounds;
+		Vector3 outside = new Vector3(ranch.max.x + 3, ranch.min.y - 3, 0);
+		Vector3 inside = new Vector3(ranch.max.x, ranch.min.y, 0) + new Vector3(-1, 1, 0).normalized * 0.4f;
+		Pet(102).transform.position = new Vector3(inside.x, inside.y, Pet(102).transform.position.z);
+		int asked = 0;
+		Pet(101).draggable.AddListener(() => asked++);
+		for (int i = 0; i < 10; i++) TouchBackground.ClosestMovableNonStack(Pet(101).draggable, outside, 0.4f, 5, true);
+		Assert.Equal(0, asked);
+	}
+
+	[Fact]
 	public void FarmDragsWithMomentumStopsAtTheEdgeAndZonesSwitch()
 	{
 		Farmer();

@@ -159,7 +159,7 @@ public class TouchBackground : MonoBehaviour {
 		foreach(Draggable nsDrgg in instance.nonStackable){
 			if(nonStack != nsDrgg && nsDrgg.collider.bounds.Intersects(nonBounds)){
 				Vector2 add = Random.insideUnitCircle.normalized * nsDrgg.collider.bounds.size.x*1.1f;
-				return ClosestMovableNonStack(nonStack, new Vector3(go.x+add.x, go.y+add.y, go.z), inwards, ttl-1);
+				return ClosestMovableNonStack(nonStack, new Vector3(go.x+add.x, go.y+add.y, go.z), inwards, ttl-1, ignoreTrigger);
 			}
 		}
 		return go;	
