@@ -91,9 +91,8 @@ public class BootTests
 	public void RegisterByNameOfflineRetryThenFacebookAndGoogleSignIn()
 	{
 		Play.NewPhone();
-		Application.internetReachability = NetworkReachability.NotReachable;
-		try { Assert.Contains("panel OfflineAlert", Play.Do("wait 1", "type NameInput Lambchop", "wait 1", "show")); }
-		finally { Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; }
+		try { Assert.Contains("panel OfflineAlert", Play.Do("wait 1", "network off", "type NameInput Lambchop", "show")); }
+		finally { Play.Do("network on"); }
 		Assert.Contains("button NewAccountButton", Play.Do("press RetryButton", "wait 1", "show"));
 		Play.Do("type NameInput Lambchop", "wait 2", "press PassOk", "wait 3");
 		Assert.Equal("Lambchop", GameServer.playerInfo.nick);
@@ -116,14 +115,13 @@ public class BootTests
 		Play.NewPhone();
 		Play.Do("press NewAccountButton", "wait 2", "press PassOk", "wait 3");
 		Play.Restart();
-		Application.internetReachability = NetworkReachability.NotReachable;
 		try
 		{
-			Assert.Contains("\"Loading...\"", Play.Do("wait 1", "press LoginButton", "wait 2", "show"));
+			Assert.Contains("\"Loading...\"", Play.Do("wait 1", "network off", "press LoginButton", "wait 2", "show"));
 			Assert.DoesNotContain("panel OfflineAlert", Host.Show());
 			Assert.Contains("panel OfflineAlert", Play.Do("wait 3", "show"));
 		}
-		finally { Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; }
+		finally { Play.Do("network on"); }
 		Play.Do("press RetryButton", "wait 1", "press LoginButton", "wait 3");
 		Assert.Equal(3, Application.loadedLevel);
 	}
@@ -176,7 +174,7 @@ public class BootTests
 		Play.Do("wait 1", "press LoginButton", "wait 3");
 		Assert.Equal(names, string.Join(",", SaveData.instance.Sheeps.ConvertAll(s => s.sheepID + s.sheepName)));
 
-		PlayerPrefs.SetString("data", data.Substring(0, 40) + "AAAA" + data.Substring(44));
+		PlayerPrefs.SetString("data", data.Substring(0, data.Length - 8));
 		Play.Restart();
 		Assert.Equal("BaaBaa", SaveData.instance.playerName);
 		Assert.Equal(PlayerPrefs.GetString("backup"), PlayerPrefs.GetString("data"));
