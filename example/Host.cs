@@ -67,9 +67,14 @@ public static class Host
             case "hold": Touch(Num(w, 1), Num(w, 2), 0, 0, Num(w, 3)); return string.Empty;
             case "drag": Touch(Num(w, 1), Num(w, 2), Num(w, 3), Num(w, 4), 0); return string.Empty;
             case "type": return w.Length < 2 ? "usage: type NAME TEXT" : Type(w[1], line.Length > 5 + w[1].Length ? line.Substring(line.IndexOf(w[1], 4, StringComparison.Ordinal) + w[1].Length).Trim() : string.Empty);
+            case "network":
+                // the phone's network is the host's part: off, and the game's calls find no connection
+                if (w.Length < 2 || (w[1] != "on" && w[1] != "off")) return "usage: network on|off";
+                Application.internetReachability = w[1] == "on" ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
+                return string.Empty;
             case "quit": return string.Empty;
         }
-        return "unknown command: " + w[0] + " (press, tap, hold, drag, type, wait, show, quit)";
+        return "unknown command: " + w[0] + " (press, tap, hold, drag, type, wait, network, show, quit)";
     }
 
     static float Num(string[] w, int i)

@@ -8,7 +8,7 @@ static class Program
     {
         Host.Start(Path.GetFullPath("playerprefs.json"), Path.Combine(AppContext.BaseDirectory, "seed", "accounts.json"), Path.GetFullPath("server-state.json"));
         if (!Console.IsInputRedirected)
-            Console.WriteLine("Shepherd Saga 2. Commands: press NAME, tap X Y, hold X Y SECONDS, drag X Y DX DY, type NAME TEXT, wait SECONDS, show, quit");
+            Console.WriteLine("Shepherd Saga 2. Commands: press NAME, tap X Y, hold X Y SECONDS, drag X Y DX DY, type NAME TEXT, wait SECONDS, network on|off, show, quit");
         string line;
         while ((line = Console.ReadLine()) != null)
         {
