@@ -326,7 +326,8 @@ static class Farm
         TutorialButton next = Find(panel, "CloseObserve").AddComponent<TutorialButton>();
         next.tutorialStage = 1;
         next.triggerEvent = 2;
-        Make.Button<OpenPanelButton>(panel, "SellButton", 400, 200).panel = SoldPanel(ui);
+        op.soldPanel = SoldPanel(ui);
+        Make.Generic(panel, "SellButton", 400, 200, op.Sell);
         return panel;
     }
 

@@ -207,38 +207,65 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void SoldPanelShowsTheSheepsNameBreedStarsPriceSoundAndSometimesAnAd()
+	public void SellingASheepShowsItsPriceEarnsItsCoinsAndItNeverComesBack()
 	{
 		Returning();
+		int coin = SaveData.instance.coin;
 		Play.Observe("Sheep_BB002");
-		string s = Play.Do("press SellButton", "show");
 		string name = Get<UILabel>("SheepName").text;
+		string s = Play.Do("press SellButton", "wait 2", "show");
 		Assert.Contains("panel SoldPanel", s);
 		Assert.Contains("label (800,520) \"" + name + "\"", s);
 		Assert.Contains("label (800,470) \"Cocoa Sheep\"", s);
-		Assert.Contains("label (800,360) \"0\"", s);
-		Assert.Equal("Sad", DarkTonic.MasterAudio.MasterAudio.LastSound);
+		Assert.Contains("label (800,360) \"1200\"", s);
+		Assert.Contains("label (200,680) \"" + (coin + 1200) + "\"", s);
+		Assert.DoesNotContain("Sheep_BB002", s);
+		Assert.Equal("Good", DarkTonic.MasterAudio.MasterAudio.LastSound);
 		Assert.Equal("BB002", Get<UISprite>("SoldSheep").spriteName);
-		Play.Do("wait 2");
 		Assert.Equal(new float[] { 1, 1, 0, 0, 0 }, Enumerable.Range(1, 5).Select(i => Get<UISprite>("SoldStar" + i).alpha));
+		Assert.Equal(coin + 1200, GameServer.playerStats["coin"].AsInt);
 
-		SoldPanel.sellingPrice = 120;
+		GameObject sold = All("SoldPanel")[0];
 		SaveData.instance.totalPlayingTime.setTime(5);
 		int ads = ZallaDexAds.AdsController.shown;
-		try
-		{
-			for (int i = 0; i < 40; i++)
-			{
-				Play.Do("press CloseSold");
-				Play.Observe("Sheep_BB002");
-				Play.Do("press SellButton");
-				Assert.Equal("Good", DarkTonic.MasterAudio.MasterAudio.LastSound);
-			}
-			Play.Do("wait 2");
-			Assert.Contains("label (800,360) \"120\"", Host.Show());
-		}
-		finally { SoldPanel.sellingPrice = 0; }
+		for (int i = 0; i < 40; i++) { sold.SetActive(false); sold.SetActive(true); }
 		Assert.InRange(ZallaDexAds.AdsController.shown - ads, 1, 39);
+
+		Play.Restart();
+		Play.Do("wait 1", "press LoginButton", "wait 3");
+		Assert.Equal(4, SaveData.instance.Sheeps.Count);
+		Assert.DoesNotContain(SaveData.instance.Sheeps, x => x.sheepID == "102");
+		Assert.Equal(coin + 1200, (int)SaveData.instance.coin);
+	}
+
+	[Fact]
+	public void SalesAddUpStartAgainOnANewDayMoveACoinMissionAndAGhostFetchesNothing()
+	{
+		Returning();
+		SaveData.instance.currentMission = ShepherdMissionEnum.coin5k;
+		SaveData.instance.missionProgress = 0;
+		Play.Observe("Sheep_BB002");
+		Play.Do("press SellButton", "press CloseSold");
+		Play.Observe("Sheep_AA001");
+		Play.Do("press SellButton", "press CloseSold");
+		Assert.Equal(1700, (int)SaveData.instance.dailyRevenue);
+		Assert.Equal(1700, (int)SaveData.instance.missionProgress);
+
+		SaveData.instance.salesDate = "01-01-2000";
+		int coin = SaveData.instance.coin;
+		Play.Observe("Sheep_AA003");
+		ObservePanel.subject.status = 4;
+		string s = Play.Do("press SellButton", "wait 2", "show");
+		Assert.Contains("label (800,360) \"0\"", s);
+		Assert.Equal("Sad", DarkTonic.MasterAudio.MasterAudio.LastSound);
+		Assert.Equal("ZZ00994", Get<UISprite>("SoldSheep").spriteName);
+		Assert.Equal(coin, (int)SaveData.instance.coin);
+
+		Play.Restart();
+		Assert.Equal(0, (int)SaveData.instance.dailyRevenue);
+		Assert.Equal(1700, (int)SaveData.instance.dailyRevenueHi);
+		Assert.Equal(1700, (int)SaveData.instance.revenueTotal);
+		Assert.Equal(3, (int)SaveData.instance.sheepSoldTotal);
 	}
 
 	[Fact]

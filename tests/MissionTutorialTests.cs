@@ -139,6 +139,16 @@ public class MissionTutorialTests
 		Play.Do("press CloseObserve");
 		Assert.StartsWith("Your lamb looks healthy.|", Dialogs());
 		Assert.Equal(1, GameServer.PetList[0].status);
+
+		UISprite sell = ShepherdTutorial.instance.sellSprite;
+		Assert.NotEqual(UnityEngine.Color.white, sell.color);
+		Play.Observe(lamb.Substring(0, lamb.Length - 1));
+		Play.Do("press SellButton", "wait 0.2");
+		Assert.Equal(3, GameServer.playerStats["tutorialStage"].AsInt);
+		Assert.Equal(UnityEngine.Color.white, sell.color);
+		Assert.StartsWith("Great sale!|", Dialogs());
+		Play.Do("press ShopButton");
+		Assert.Equal(4, (int)SaveData.instance.tutorialStage);
 	}
 
 	[Fact]

@@ -274,6 +274,8 @@ namespace ZallaDexLogin
                 pet.status = q.value;
             else if (q.action == PetAction.updateType)
                 pet.type = q.type;
+            else if (q.action == PetAction.sell)
+                me.pets = me.pets.Where(p => p != pet).ToArray();
             else
             {
                 string item = q.value == 1 ? "W001" : "P101";

@@ -16,7 +16,7 @@ namespace ZallaDexLogin
     public enum leaderboardType { me, friend, top }
     public enum StatsAction { earn, spend, set }
     public enum ItemAction { buy }
-    public enum PetAction { harvest, updateStatus, updateType }
+    public enum PetAction { harvest, updateStatus, updateType, sell }
 
     public class StatsQuery
     {

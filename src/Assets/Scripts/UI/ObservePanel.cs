@@ -7,6 +7,7 @@ public class ObservePanel : MonoBehaviour {
 
 	public UILabel nameLabel, breedLabel, starLabel, hungerLabel, healthLabel, happinessLabel, foodLabel, ageLabel, statusLabel;
 	public SheepSprite sheepSprite;
+	public GameObject soldPanel;
 
 	void Awake(){
 		instance = this;
@@ -42,6 +43,40 @@ public class ObservePanel : MonoBehaviour {
 			sheepSprite.TurnWhite();
 			sheepSprite.Show(breedName, true);
 		}
+	}
+
+	//the Sell button: the breed's price in coins (a ghost fetches nothing), the sheep leaves the farm and the server
+	public void Sell(){
+		if(subject == null)
+			return;
+		int price = subject.status == 4 ? 0 : ShephardConfig.SheepCfg[subject.breedName]["price"].AsInt;
+		SaveData.earnCurrency(InGameCurrency.coin, price);
+		GameServer.statsQuery(new StatsQuery(StatsAction.earn, "coin", price), OnSold);
+		GameServer.petQuery(new PetQuery(PetAction.sell, int.Parse(subject.sheepID), price), OnSold);
+
+		string today = GameServer.ServerTime.ToString("MM-dd-yyyy");
+		if(SaveData.instance.salesDate != today){
+			SaveData.instance.salesDate = today;
+			SaveData.instance.dailyRevenue = 0;
+		}
+		SaveData.instance.dailyRevenue += price;
+		if(SaveData.instance.dailyRevenue > SaveData.instance.dailyRevenueHi)
+			SaveData.instance.dailyRevenueHi = SaveData.instance.dailyRevenue;
+		SaveData.instance.revenueTotal += price;
+		SaveData.instance.sheepSoldTotal++;
+		ShepherdMission.AddCoinEarned(price);
+
+		if(SaveData.instance.tutorialStage < 3){
+			SaveData.SetTutorialStage(3);
+			ShepherdTutorial.instance.Load(3);
+		}
+		SoldPanel.sellingPrice = price;
+		OpenPanelButton.Open(soldPanel);
+		SaveData.instance.RemoveSheep(subject);
+		SaveData.save();
+	}
+
+	void OnSold(string error, string message){
 	}
 
 	static void Set(UILabel label, string text){
