@@ -51,7 +51,7 @@ namespace GameSecurity
 			RandomNumberGenerator.Create().GetBytes(salt);
 			using (Aes aes = Aes.Create())
 			{
-				aes.Key = new Rfc2898DeriveBytes(passPhrase, salt, iterations).GetBytes(32);
+				aes.Key = DeriveKey(salt);
 				byte[] plain = Encoding.UTF8.GetBytes(plainText);
 				byte[] cipher = aes.CreateEncryptor().TransformFinalBlock(plain, 0, plain.Length);
 				MemoryStream ms = new MemoryStream();
@@ -71,11 +71,16 @@ namespace GameSecurity
 			Buffer.BlockCopy(all, saltSize, iv, 0, ivSize);
 			using (Aes aes = Aes.Create())
 			{
-				aes.Key = new Rfc2898DeriveBytes(passPhrase, salt, iterations).GetBytes(32);
+				aes.Key = DeriveKey(salt);
 				aes.IV = iv;
 				byte[] plain = aes.CreateDecryptor().TransformFinalBlock(all, saltSize + ivSize, all.Length - saltSize - ivSize);
 				return Encoding.UTF8.GetString(plain);
 			}
+		}
+
+		private static byte[] DeriveKey(byte[] salt)
+		{
+			return new Rfc2898DeriveBytes(passPhrase, salt, iterations).GetBytes(32);
 		}
 	}
 
