@@ -186,5 +186,13 @@ public class BootTests
 		Play.Do("wait 1", "press LoginButton", "wait 3");
 		Assert.Equal(names, string.Join(",", SaveData.instance.Sheeps.ConvertAll(s => s.sheepID + s.sheepName)));
 		Assert.Equal(8, (int)SaveData.instance.level);
+
+		SimpleJSON.JSONClass older = (SimpleJSON.JSONClass)SimpleJSON.JSONNode.Parse(StringCipher.Decrypt(PlayerPrefs.GetString("data")));
+		older.Remove("timeStamp");
+		older["sheepSoldTotal"].AsInt = 7;
+		GameServer.uploadSave(older.ToString(), (e, m) => { });
+		Play.Restart();
+		Play.Do("wait 1", "press LoginButton", "wait 3");
+		Assert.Equal(7, (int)SaveData.instance.sheepSoldTotal);
 	}
 }

@@ -53,6 +53,8 @@ public class MenuTests
 		s = Play.Do("press CloseMailRead", "press CloseMail", "press MailButton", "show");
 		Assert.Contains("label (640,560) \"Hello\"", s);
 		Assert.Equal(3, Regex.Matches(s, "button MailItem").Count);
+		GameServer.Release();
+		Assert.DoesNotContain("MailItem", Play.Do("press CloseMail", "press MailButton", "show"));
 
 		Play.NewPhone();
 		Farm("100000002", "peep22");

@@ -48,6 +48,8 @@ public class MissionTutorialTests
 		Assert.Contains("\"Mission complete!\"", Host.Show());
 		Assert.Equal(0, (int)SaveData.instance.missionProgress);
 		Assert.NotEqual(ShepherdMissionEnum.NA, SaveData.instance.currentMission);
+		Mission(ShepherdMissionEnum.coin5k, 0);
+		ShepherdMission.AddCoinEarned(1);
 		Play.Do("press Dialog");
 		Assert.Contains("\"Reward: 10 XP and 50 coins.\"", Host.Show());
 		Assert.Equal(coin, (int)SaveData.instance.coin);

@@ -260,7 +260,7 @@ public class SaveData
             newSheep.favefood = new int[sheepJSON[sheepName]["favefood"].Count];
             for (int i = 0; i < newSheep.favefood.Length; i++)
                 newSheep.favefood[i] = sheepJSON[sheepName]["favefood"][i].AsInt;
-            for (int i = 0; i < sheepJSON[sheepName]["favefood"].Count; i++)
+            for (int i = 0; i < newSheep.knownfood.Length; i++)
                 newSheep.knownfood[i] = sheepJSON[sheepName]["knownfood"][i].AsInt;
 
 
@@ -498,7 +498,8 @@ public class SaveData
 
         JSONClass jsonData = (JSONClass)JSONNode.Parse(message);
         DateTime cloudTime = GameServer.ServerTime;
-        DateTime.TryParseExact(jsonData["timeStamp"], "MM-dd-yyyy HH:mm:ss", DateTimeFormatInfo.CurrentInfo, DateTimeStyles.None, out cloudTime);
+        if (jsonData["timeStamp"] != null)
+            DateTime.TryParseExact(jsonData["timeStamp"], "MM-dd-yyyy HH:mm:ss", DateTimeFormatInfo.CurrentInfo, DateTimeStyles.None, out cloudTime);
 
         //if cloud time is older than local, don't load
         if (cloudTime < instance.timeStamp)

@@ -181,7 +181,7 @@ public class SheepSpawner : MBehaviour
                                 {
                                     FarmController.LogTab(TextLocalization.Language.text("famine" + SnowPlacer.CharSuffix));
                                 }
-                                if (UnityEngine.Random.value < 0.125f)
+                                if (UnityEngine.Random.value < 0.125f && SaveData.instance.HasItem(FarmItem.saving))
                                 {
                                     FarmController.LogTab(TextLocalization.Language.text("savingBroken" + SnowPlacer.CharSuffix));
                                     SaveData.instance.RemoveItem(FarmItem.saving);
@@ -204,7 +204,7 @@ public class SheepSpawner : MBehaviour
                                 {
                                     FarmController.LogTab(TextLocalization.Language.text("hygene" + SnowPlacer.CharSuffix));
                                 }
-                                if (UnityEngine.Random.value < 0.125f)
+                                if (UnityEngine.Random.value < 0.125f && SaveData.instance.HasItem(FarmItem.cleaner))
                                 {
                                     FarmController.LogTab(TextLocalization.Language.text("cleanerBroken" + SnowPlacer.CharSuffix));
                                     SaveData.instance.RemoveItem(FarmItem.cleaner);
@@ -227,7 +227,7 @@ public class SheepSpawner : MBehaviour
                                 {
                                     FarmController.LogTab(TextLocalization.Language.text("wolf" + SnowPlacer.CharSuffix));
                                 }
-                                if (UnityEngine.Random.value < 0.125f)
+                                if (UnityEngine.Random.value < 0.125f && SaveData.instance.HasItem(FarmItem.dog))
                                 {
                                     FarmController.LogTab(TextLocalization.Language.text("dogBroken" + SnowPlacer.CharSuffix));
                                     SaveData.instance.RemoveItem(FarmItem.dog);
@@ -288,6 +288,7 @@ public class SheepSpawner : MBehaviour
             {                
                 SaveData.instance.RemoveItem(FarmItem.food1);
                 FarmController.LogTab(TextLocalization.Language.text("foodBroken" + SnowPlacer.CharSuffix));
+                SaveData.instance.minutesFed = 0;
                 if (SaveData.instance.foodExpire > SaveData.instance.timeStamp)
                 {                    
                     var eatenTime = SaveData.instance.foodExpire - SaveData.instance.timeStamp;

@@ -56,11 +56,10 @@ public class ShepherdMission {
         if(SaveData.instance.currentMission > ShepherdMissionEnum.NA && SaveData.instance.currentMission <= ShepherdMissionEnum.coin5k) {
             SaveData.instance.missionProgress += coin;
 
-            missionCompleted = SaveData.instance.currentMission;
-
             switch(SaveData.instance.currentMission) {
                 case ShepherdMissionEnum.coin1k:
                     if(SaveData.instance.missionProgress >= 1000) {
+                        missionCompleted = SaveData.instance.currentMission;
                         DialogWindow.Add(TextLocalization.Language.dialog("A061", null));
                         DialogWindow.Add(TextLocalization.Language.dialog("A062", "10", "50", new GenericCallback<bool>(Rewarded)));
 
@@ -70,6 +69,7 @@ public class ShepherdMission {
                     break;
                 case ShepherdMissionEnum.coin2k:
                     if(SaveData.instance.missionProgress >= 2000) {
+                        missionCompleted = SaveData.instance.currentMission;
                         DialogWindow.Add(TextLocalization.Language.dialog("A061", null));
                         DialogWindow.Add(TextLocalization.Language.dialog("A062", "30", "150", new GenericCallback<bool>(Rewarded)));
 
@@ -79,6 +79,7 @@ public class ShepherdMission {
                     break;
                 case ShepherdMissionEnum.coin3k:
                     if(SaveData.instance.missionProgress >= 3000) {
+                        missionCompleted = SaveData.instance.currentMission;
                         DialogWindow.Add(TextLocalization.Language.dialog("A061", null));
                         DialogWindow.Add(TextLocalization.Language.dialog("A062", "50", "250", new GenericCallback<bool>(Rewarded)));
 
@@ -88,6 +89,7 @@ public class ShepherdMission {
                     break;
                 case ShepherdMissionEnum.coin4k:
                     if(SaveData.instance.missionProgress >= 4000) {
+                        missionCompleted = SaveData.instance.currentMission;
                         DialogWindow.Add(TextLocalization.Language.dialog("A061", null));
                         DialogWindow.Add(TextLocalization.Language.dialog("A062", "70", "350", new GenericCallback<bool>(Rewarded)));
 
@@ -97,6 +99,7 @@ public class ShepherdMission {
                     break;
                 case ShepherdMissionEnum.coin5k:
                     if(SaveData.instance.missionProgress >= 5000) {
+                        missionCompleted = SaveData.instance.currentMission;
                         DialogWindow.Add(TextLocalization.Language.dialog("A061", null));
                         DialogWindow.Add(TextLocalization.Language.dialog("A062", "100", "500", new GenericCallback<bool>(Rewarded)));
 
@@ -113,11 +116,10 @@ public class ShepherdMission {
            SaveData.instance.currentMission == ShepherdMissionEnum.grow20) {
             SaveData.instance.missionProgress += 1;
 
-            missionCompleted = SaveData.instance.currentMission;
-
             switch(SaveData.instance.currentMission) {
                 case ShepherdMissionEnum.grow5:
                     if(SaveData.instance.missionProgress >= 5) {
+                        missionCompleted = SaveData.instance.currentMission;
                         DialogWindow.Add(TextLocalization.Language.dialog("A061", null));
                         DialogWindow.Add(TextLocalization.Language.dialog("A062", "20", "100", new GenericCallback<bool>(Rewarded)));
 
@@ -127,6 +129,7 @@ public class ShepherdMission {
                     break;
                 case ShepherdMissionEnum.grow20:
                     if(SaveData.instance.missionProgress >= 20) {
+                        missionCompleted = SaveData.instance.currentMission;
                         DialogWindow.Add(TextLocalization.Language.dialog("A061", null));
                         DialogWindow.Add(TextLocalization.Language.dialog("A062", "100", "700", new GenericCallback<bool>(Rewarded)));
 
@@ -143,11 +146,10 @@ public class ShepherdMission {
            SaveData.instance.currentMission == ShepherdMissionEnum.evolve15) {
             SaveData.instance.missionProgress += 1;
 
-            missionCompleted = SaveData.instance.currentMission;
-
             switch(SaveData.instance.currentMission) {
                 case ShepherdMissionEnum.evolve3:
                     if(SaveData.instance.missionProgress >= 3) {
+                        missionCompleted = SaveData.instance.currentMission;
                         DialogWindow.Add(TextLocalization.Language.dialog("A061", null));
                         DialogWindow.Add(TextLocalization.Language.dialog("A062", "60", "300", new GenericCallback<bool>(Rewarded)));
 
@@ -157,6 +159,7 @@ public class ShepherdMission {
                     break;
                 case ShepherdMissionEnum.evolve15:
                     if(SaveData.instance.missionProgress >= 15) {
+                        missionCompleted = SaveData.instance.currentMission;
                         DialogWindow.Add(TextLocalization.Language.dialog("A061", null));
                         DialogWindow.Add(TextLocalization.Language.dialog("A062", "250", "1200", new GenericCallback<bool>(Rewarded)));
 
@@ -171,13 +174,12 @@ public class ShepherdMission {
     public static void AddProductSold(string item, int count) {
         if(SaveData.instance.currentMission >= ShepherdMissionEnum.sellAny20 && SaveData.instance.currentMission <= ShepherdMissionEnum.sellCheese5) {
 
-            missionCompleted = SaveData.instance.currentMission;
-
             switch(SaveData.instance.currentMission) {
                 case ShepherdMissionEnum.sellAny20:
                     SaveData.instance.missionProgress += count;
 
                     if(SaveData.instance.missionProgress >= 20) {
+                        missionCompleted = SaveData.instance.currentMission;
                         DialogWindow.Add(TextLocalization.Language.dialog("A061", null));
                         DialogWindow.Add(TextLocalization.Language.dialog("A062", "20", "250", new GenericCallback<bool>(Rewarded)));
 
@@ -191,6 +193,7 @@ public class ShepherdMission {
                     }
 
                     if(SaveData.instance.missionProgress >= 10) {
+                        missionCompleted = SaveData.instance.currentMission;
                         DialogWindow.Add(TextLocalization.Language.dialog("A061", null));
                         DialogWindow.Add(TextLocalization.Language.dialog("A062", "30", "300", new GenericCallback<bool>(Rewarded)));
                         
@@ -204,6 +207,7 @@ public class ShepherdMission {
                     }
 
                     if(SaveData.instance.missionProgress >= 10) {
+                        missionCompleted = SaveData.instance.currentMission;
                         DialogWindow.Add(TextLocalization.Language.dialog("A061", null));
                         DialogWindow.Add(TextLocalization.Language.dialog("A062", "45", "500", new GenericCallback<bool>(Rewarded)));
 
@@ -217,6 +221,7 @@ public class ShepherdMission {
                     }
 
                     if(SaveData.instance.missionProgress >= 5) {
+                        missionCompleted = SaveData.instance.currentMission;
                         DialogWindow.Add(TextLocalization.Language.dialog("A061", null));
                         DialogWindow.Add(TextLocalization.Language.dialog("A062", "50", "500", new GenericCallback<bool>(Rewarded)));
 
@@ -230,6 +235,7 @@ public class ShepherdMission {
                     }
 
                     if(SaveData.instance.missionProgress >= 5) {
+                        missionCompleted = SaveData.instance.currentMission;
                         DialogWindow.Add(TextLocalization.Language.dialog("A061", null));
                         DialogWindow.Add(TextLocalization.Language.dialog("A062", "80", "800", new GenericCallback<bool>(Rewarded)));
 
@@ -245,11 +251,10 @@ public class ShepherdMission {
         if(SaveData.instance.currentMission >= ShepherdMissionEnum.breed1) {
             SaveData.instance.missionProgress += 1;
 
-            missionCompleted = SaveData.instance.currentMission;
-
             switch(SaveData.instance.currentMission) {
                 case ShepherdMissionEnum.breed1:
                     if(SaveData.instance.missionProgress >= 1) {
+                        missionCompleted = SaveData.instance.currentMission;
                         DialogWindow.Add(TextLocalization.Language.dialog("A061", null));
                         DialogWindow.Add(TextLocalization.Language.dialog("A062", "15", "300", new GenericCallback<bool>(Rewarded)));
 
@@ -259,6 +264,7 @@ public class ShepherdMission {
                     break;
                 case ShepherdMissionEnum.breed3:
                     if(SaveData.instance.missionProgress >= 3) {
+                        missionCompleted = SaveData.instance.currentMission;
                         DialogWindow.Add(TextLocalization.Language.dialog("A061", null));
                         DialogWindow.Add(TextLocalization.Language.dialog("A062", "60", "1200", new GenericCallback<bool>(Rewarded)));
 
@@ -268,6 +274,7 @@ public class ShepherdMission {
                     break;
                 case ShepherdMissionEnum.breed5:
                     if(SaveData.instance.missionProgress >= 5) {
+                        missionCompleted = SaveData.instance.currentMission;
                         DialogWindow.Add(TextLocalization.Language.dialog("A061", null));
                         DialogWindow.Add(TextLocalization.Language.dialog("A062", "120", "1800", new GenericCallback<bool>(Rewarded)));
 

@@ -12,6 +12,8 @@ public class MailController : MonoBehaviour {
         if (ZallaDexLogin.GameServer.Mail.Length == 0)
         {
             buttonTemplate.SetActive(false);
+            for (int i = 1; i < buttons.Length; i++)
+                buttons[i].gameObject.SetActive(false);
             return;
         }
         MailButton[] real = new MailButton[ZallaDexLogin.GameServer.Mail.Length];
