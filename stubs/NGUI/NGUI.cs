@@ -28,6 +28,7 @@ public class UISprite : UIWidget
 public class UILabel : UIWidget
 {
     public string text = string.Empty;
+    public int fontSize;
     public int maxLineCount;
 }
 

@@ -40,6 +40,7 @@ public class SheepEmo : MonoBehaviour
         {
             if (currentSprite != null)
                 currentSprite.SetActive(false);
+            sleepSprite.SetActive(false);
             bubbleSprite.SetActive(true);
             switch (newState)
             {

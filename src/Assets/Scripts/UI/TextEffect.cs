@@ -77,6 +77,7 @@ public class TextEffect : MonoBehaviour {
 		public Vector3 screenPos;
 		public TextEffectPackage inEffect, outEffect;
 		public float holdTime;
+		public int size;
 	}
 
 	public UILabel label;
@@ -96,6 +97,7 @@ public class TextEffect : MonoBehaviour {
 		e.inEffect = inEffect;
 		e.holdTime = holdTime;
 		e.outEffect = outEffect;
+		e.size = size;
 		if(instance == null){
 			queue.Clear();
 			GameObject go = new GameObject("TextEffect");
@@ -133,6 +135,7 @@ public class TextEffect : MonoBehaviour {
 			offset = Vector3.zero;
 			label.color = Color.white;
 			label.text = current.text;
+			label.fontSize = current.size;
 			label.gameObject.SetActive(true);
 		}
 		timer += Time.deltaTime;

@@ -44,6 +44,8 @@ public class SnowPlacer : MonoBehaviour {
             for(int i = 0; i < p5.Length; i++) {
                 p5[i].sprite = xmasBush;
             }
+            origTree = xmasTree;
+            origBush = xmasBush;
 
             Instantiate(Resources.Load("snow"));
         } else if(TextLocalization.Language.text("evnt") == "cny") {

@@ -17,7 +17,7 @@ public class ZoneSwitchButton : MBehaviour
 		else {
 			MasterAudio.PlaySoundAndForget("Click");
 			mySprite.color = Color.white;
-			if(switcher.TrySwitch(up))
+			if(switcher.TrySwitch(up) && mySprite.alpha == 1)
 				StartCoroutine(switchButton());
 		}
 	}
