@@ -32,7 +32,7 @@ public class SaveData
     public ShepherdMissionEnum currentMission;
     public safeInt missionProgress;
     public int items;
-    public System.DateTime foodExpire;
+    public DateTime foodExpire;
     //
     public double minutesFed;
     public DateTime timeStamp;
@@ -110,7 +110,7 @@ public class SaveData
         cloudLoading = false;
         _instance = new SaveData();
     }
-    public int sheepUnlocked { get { return ZallaDexLogin.GameServer.GalleryList.Count; } }
+    public int sheepUnlocked { get { return GameServer.GalleryList.Count; } }
 
     public static void levelUp()
     {
@@ -220,9 +220,9 @@ public class SaveData
 
     public void AddSheep(Sheep newSheep, int id)
     {
-        string sheepName = id.ToString();
+        string sheepID = id.ToString();
         Sheeps.Add(newSheep);
-        newSheep.sheepID = sheepName;
+        newSheep.sheepID = sheepID;
 
         if (GameServer.LastPet.id == id)
         {
@@ -246,28 +246,28 @@ public class SaveData
         }
 
 
-        if (sheepJSON[sheepName] != null)
+        if (sheepJSON[sheepID] != null)
         {
-            newSheep.sheepName = sheepJSON[sheepName]["sheepName"];
-            newSheep.hunger = sheepJSON[sheepName]["hunger"].AsFloat;
-            newSheep.happiness = sheepJSON[sheepName]["happiness"].AsFloat;
-            newSheep.health = sheepJSON[sheepName]["health"].AsFloat;
-            newSheep.age = sheepJSON[sheepName]["age"].AsFloat;
-            newSheep.eaten = sheepJSON[sheepName]["eaten"].AsInt;
-            newSheep.petted = sheepJSON[sheepName]["petted"].AsInt;
-            newSheep.zone = sheepJSON[sheepName]["zone"].AsInt;
+            newSheep.sheepName = sheepJSON[sheepID]["sheepName"];
+            newSheep.hunger = sheepJSON[sheepID]["hunger"].AsFloat;
+            newSheep.happiness = sheepJSON[sheepID]["happiness"].AsFloat;
+            newSheep.health = sheepJSON[sheepID]["health"].AsFloat;
+            newSheep.age = sheepJSON[sheepID]["age"].AsFloat;
+            newSheep.eaten = sheepJSON[sheepID]["eaten"].AsInt;
+            newSheep.petted = sheepJSON[sheepID]["petted"].AsInt;
+            newSheep.zone = sheepJSON[sheepID]["zone"].AsInt;
 
-            newSheep.favefood = new int[sheepJSON[sheepName]["favefood"].Count];
+            newSheep.favefood = new int[sheepJSON[sheepID]["favefood"].Count];
             for (int i = 0; i < newSheep.favefood.Length; i++)
-                newSheep.favefood[i] = sheepJSON[sheepName]["favefood"][i].AsInt;
+                newSheep.favefood[i] = sheepJSON[sheepID]["favefood"][i].AsInt;
             for (int i = 0; i < newSheep.knownfood.Length; i++)
-                newSheep.knownfood[i] = sheepJSON[sheepName]["knownfood"][i].AsInt;
+                newSheep.knownfood[i] = sheepJSON[sheepID]["knownfood"][i].AsInt;
 
 
-            if (sheepJSON[sheepName]["birthtime"] != null)
-                newSheep.birthtime = System.DateTime.ParseExact(sheepJSON[sheepName]["birthtime"], "MM-dd-yyyy HH:mm:ss", DateTimeFormatInfo.CurrentInfo, System.Globalization.DateTimeStyles.None);
+            if (sheepJSON[sheepID]["birthtime"] != null)
+                newSheep.birthtime = DateTime.ParseExact(sheepJSON[sheepID]["birthtime"], "MM-dd-yyyy HH:mm:ss", DateTimeFormatInfo.CurrentInfo, DateTimeStyles.None);
 
-            newSheep.feedtime = System.DateTime.ParseExact(sheepJSON[sheepName]["feedtime"], "MM-dd-yyyy HH:mm:ss", DateTimeFormatInfo.CurrentInfo, System.Globalization.DateTimeStyles.None);
+            newSheep.feedtime = DateTime.ParseExact(sheepJSON[sheepID]["feedtime"], "MM-dd-yyyy HH:mm:ss", DateTimeFormatInfo.CurrentInfo, DateTimeStyles.None);
 
             if (minutesFed > 0)
                 newSheep.feedtime = newSheep.feedtime.AddMinutes(minutesFed);
@@ -316,11 +316,11 @@ public class SaveData
         {
             newSheep.sheepName = SheepFunction.RandomName(newSheep.gender);
 
-            int _star = ShephardConfig.SheepCfg[newSheep.breedName]["star"].AsInt;
+            int star = ShephardConfig.SheepCfg[newSheep.breedName]["star"].AsInt;
             newSheep.health = 0.4f + BuySheepButton.BuildingBonus;
             newSheep.happiness = 0.4f + BuySheepButton.BuildingBonus;
 
-            if (_star > 1 && tutorialStage > 0 || tutorialStage == 6)
+            if (star > 1 && tutorialStage > 0 || tutorialStage == 6)
             {
                 newSheep.favefood = new int[2];
 
@@ -348,11 +348,9 @@ public class SaveData
 
     public Sheep SpeedGrow(Sheep sheep)
     {
-        int Num = int.Parse(sheep.sheepID);
-        Sheep sheep1 = SheepSpawner.AddSheep(sheep.breedName);
-        Sheep newSheep = sheep1;
+        Sheep newSheep = SheepSpawner.AddSheep(sheep.breedName);
         newSheep.sheepName = sheep.sheepName;
-        instance.AddSheep(newSheep, Num);
+        instance.AddSheep(newSheep, int.Parse(sheep.sheepID));
         newSheep.sheepName = sheep.sheepName;
         newSheep.breedName = sheep.breedName;
         newSheep.happiness = sheep.happiness;
@@ -367,7 +365,7 @@ public class SaveData
         newSheep.status = 1;
 
         RemoveSheep(sheep);
-        return sheep1;
+        return newSheep;
 
     }
     public void RemoveSheep(Sheep sheep)
@@ -425,30 +423,30 @@ public class SaveData
         jsonData["activeStatue"] = instance.activeStatue;
         jsonData["activeCharacter"] = instance.activeCharacter;
 
-        instance.saveTime = System.DateTime.Now;
+        instance.saveTime = DateTime.Now;
         jsonData["timeStamp"] = GameServer.ServerTime.ToString("MM-dd-yyyy HH:mm:ss");
 
         for (int i = 0; i < instance.Sheeps.Count; i++)
         {
-            string sheepName = instance.Sheeps[i].sheepID;
-            jsonData["sheepData"][sheepName]["sheepName"] = instance.Sheeps[i].sheepName;
-            jsonData["sheepData"][sheepName]["breedName"] = instance.Sheeps[i].breedName;
-            jsonData["sheepData"][sheepName]["gender"].AsInt = instance.Sheeps[i].gender;
-            jsonData["sheepData"][sheepName]["status"].AsInt = instance.Sheeps[i].status;
-            jsonData["sheepData"][sheepName]["hunger"].AsFloat = instance.Sheeps[i].hunger;
-            jsonData["sheepData"][sheepName]["happiness"].AsFloat = instance.Sheeps[i].happiness;
-            jsonData["sheepData"][sheepName]["health"].AsFloat = instance.Sheeps[i].health;
-            jsonData["sheepData"][sheepName]["age"].AsFloat = instance.Sheeps[i].age;
-            jsonData["sheepData"][sheepName]["eaten"].AsInt = instance.Sheeps[i].eaten;
-            jsonData["sheepData"][sheepName]["petted"].AsInt = instance.Sheeps[i].petted;
-            jsonData["sheepData"][sheepName]["zone"].AsInt = instance.Sheeps[i].zone;
+            string sheepID = instance.Sheeps[i].sheepID;
+            jsonData["sheepData"][sheepID]["sheepName"] = instance.Sheeps[i].sheepName;
+            jsonData["sheepData"][sheepID]["breedName"] = instance.Sheeps[i].breedName;
+            jsonData["sheepData"][sheepID]["gender"].AsInt = instance.Sheeps[i].gender;
+            jsonData["sheepData"][sheepID]["status"].AsInt = instance.Sheeps[i].status;
+            jsonData["sheepData"][sheepID]["hunger"].AsFloat = instance.Sheeps[i].hunger;
+            jsonData["sheepData"][sheepID]["happiness"].AsFloat = instance.Sheeps[i].happiness;
+            jsonData["sheepData"][sheepID]["health"].AsFloat = instance.Sheeps[i].health;
+            jsonData["sheepData"][sheepID]["age"].AsFloat = instance.Sheeps[i].age;
+            jsonData["sheepData"][sheepID]["eaten"].AsInt = instance.Sheeps[i].eaten;
+            jsonData["sheepData"][sheepID]["petted"].AsInt = instance.Sheeps[i].petted;
+            jsonData["sheepData"][sheepID]["zone"].AsInt = instance.Sheeps[i].zone;
             for (int j = 0; j < instance.Sheeps[i].favefood.Length; j++)
-                jsonData["sheepData"][sheepName]["favefood"][j].AsInt = instance.Sheeps[i].favefood[j];
+                jsonData["sheepData"][sheepID]["favefood"][j].AsInt = instance.Sheeps[i].favefood[j];
             for (int j = 0; j < instance.Sheeps[i].knownfood.Length; j++)
-                jsonData["sheepData"][sheepName]["knownfood"][j].AsInt = instance.Sheeps[i].knownfood[j];
+                jsonData["sheepData"][sheepID]["knownfood"][j].AsInt = instance.Sheeps[i].knownfood[j];
 
-            jsonData["sheepData"][sheepName]["feedtime"] = instance.Sheeps[i].feedtime.ToString("MM-dd-yyyy HH:mm:ss");
-            jsonData["sheepData"][sheepName]["birthtime"] = instance.Sheeps[i].birthtime.ToString("MM-dd-yyyy HH:mm:ss");
+            jsonData["sheepData"][sheepID]["feedtime"] = instance.Sheeps[i].feedtime.ToString("MM-dd-yyyy HH:mm:ss");
+            jsonData["sheepData"][sheepID]["birthtime"] = instance.Sheeps[i].birthtime.ToString("MM-dd-yyyy HH:mm:ss");
         }
 
         //settings
