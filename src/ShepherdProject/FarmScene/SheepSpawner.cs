@@ -42,7 +42,7 @@ public class SheepSpawner : MBehaviour
 
 
     // Put sheeps in different positions
-    Vector2[] _spawnPoinList = new Vector2[] 
+    Vector2[] _spawnPointList = new Vector2[] 
     {
         Vector2.zero, 
         Vector2.zero, 
@@ -65,9 +65,9 @@ public class SheepSpawner : MBehaviour
         get
         {
             _spIdx++;
-            if (_spIdx >= _spawnPoinList.Length)
+            if (_spIdx >= _spawnPointList.Length)
                 _spIdx = 0;
-            return _spawnPoinList[_spIdx];
+            return _spawnPointList[_spIdx];
         }
     }
 
@@ -273,7 +273,7 @@ public class SheepSpawner : MBehaviour
             {
                 FarmController.LogTab(TextLocalization.Language.text("curse" + SnowPlacer.CharSuffix));
                 SaveData.instance.curse = 1;
-                SaveData.instance.curseTime = SaveData.instance.curseTime = GameServer.ServerTime.AddHours(23);
+                SaveData.instance.curseTime = GameServer.ServerTime.AddHours(23);
 
             }
         }
