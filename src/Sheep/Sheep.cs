@@ -778,7 +778,7 @@ public class Sheep : MBehaviour
     {
         if (dummy || status > 3)
             return;
-        if (Sheep.BarnLimit == 0)
+        if (BarnLimit == 0)
             return;
 
 
@@ -792,7 +792,7 @@ public class Sheep : MBehaviour
                 new TextEffectPackage(new TextColorTween(new Color(1, 0.2f, 0.2f), new Color(1f, 0.5f, 0.5f, 0f),
                     3f)));
         }
-        else if (zone == 1 && Sheep.RanchFull)
+        else if (zone == 1 && RanchFull)
         {
             TextEffect.PlayOnQueueAndForget(TextLocalization.Language.text("ranchFull"),
                 120, new Vector3(0.5f * Screen.width, 0.8f * Screen.height),

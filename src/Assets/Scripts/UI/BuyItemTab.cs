@@ -232,7 +232,7 @@ public class BuyItemTab : MonoBehaviour
                     SnowPlacer.instance.SetStatue(chosenItemID, true);
                     break;
                 case 'C':
-                    SnowPlacer.instance.SetCharacter(instance.chosenItemID, true);
+                    SnowPlacer.instance.SetCharacter(chosenItemID, true);
                     break;
             }
             Refresh();

@@ -17,13 +17,13 @@ public class ShephardConfig : MonoBehaviour {
         get {
             if(!_instantiated) {
                 _instantiated = true;
-                GameObject instance = new GameObject();
-                _instance = instance.AddComponent<ShephardConfig>();
-                instance.name = "Shepard Config";
+                GameObject go = new GameObject();
+                _instance = go.AddComponent<ShephardConfig>();
+                go.name = "Shepard Config";
 
                 _instance.Init();
 
-                DontDestroyOnLoad(instance);
+                DontDestroyOnLoad(go);
             }
 
             return _instance;

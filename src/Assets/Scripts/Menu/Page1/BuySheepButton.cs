@@ -32,11 +32,11 @@ public class BuySheepButton : MonoBehaviour {
     public static void UpdateBonus()
     {
         bonus = 0f;
-        for (int i = 0; i < ZallaDexLogin.GameServer.BuildList.Length; i++)
+        for (int i = 0; i < GameServer.BuildList.Length; i++)
         {
-            if (ZallaDexLogin.GameServer.BuildList[i].type == "BD05")
+            if (GameServer.BuildList[i].type == "BD05")
             {
-                bonus = (ZallaDexLogin.GameServer.BuildList[i].rank) * 0.015f + 0.015f;
+                bonus = GameServer.BuildList[i].rank * 0.015f + 0.015f;
                 return;
             }
         }
