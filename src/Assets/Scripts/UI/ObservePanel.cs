@@ -38,7 +38,7 @@ public class ObservePanel : MonoBehaviour {
 
 		if(sheepSprite != null){
 			string breedName = subject.breedName;
-			if(subject.status == 0)
+			if(subject.status == (int)SheepStatusType.Default)
 				breedName = (string)ShephardConfig.SheepCfg[breedName]["child"];
 			sheepSprite.TurnWhite();
 			sheepSprite.Show(breedName, true);
@@ -49,7 +49,7 @@ public class ObservePanel : MonoBehaviour {
 	public void Sell(){
 		if(subject == null)
 			return;
-		int price = subject.status == 4 ? 0 : ShephardConfig.SheepCfg[subject.breedName]["price"].AsInt;
+		int price = subject.status == (int)SheepStatusType.Ghost ? 0 : ShephardConfig.SheepCfg[subject.breedName]["price"].AsInt;
 		SaveData.earnCurrency(InGameCurrency.coin, price);
 		GameServer.statsQuery(new StatsQuery(StatsAction.earn, "coin", price), OnSold);
 		GameServer.petQuery(new PetQuery(PetAction.sell, int.Parse(subject.sheepID), price), OnSold);

@@ -31,13 +31,13 @@ public class SoldPanel : MonoBehaviour
 
 			string breedName = subject.breedName;
 			switch(subject.status) {
-			case 0:
+			case (int)SheepStatusType.Default:
 				breedName = (string)ShephardConfig.SheepCfg[breedName]["child"];
 				break;
-			case 2:
+			case (int)SheepStatusType.Old:
 				breedName = "ZZ00999";
 				break;
-			case 4:
+			case (int)SheepStatusType.Ghost:
 				breedName = "ZZ00994";
 				break;
 			}
